@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Fendavex.EmailFile
+{
+    public partial class App : Application
+    {
+    }
+}
