@@ -1,9 +1,9 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using Fendavex.EmailFile.Properties;
 using MimeKit;
 using netDumbster.smtp;
@@ -38,7 +38,7 @@ namespace Fendavex.EmailFile.Tests
         [Fact]
         public void SaveSettingsIsWhatTheNextWindowStartsWith()
         {
-            var before = new MainWindowViewModel();
+            var found = Settings.Default.Properties.Cast<SettingsProperty>().ToDictionary(p => p.Name, p => Settings.Default[p.Name]);
             try
             {
                 var saved = new MainWindowViewModel
@@ -72,7 +72,9 @@ namespace Fendavex.EmailFile.Tests
             }
             finally
             {
-                before.SaveSettings.Execute(null);
+                foreach (var setting in found)
+                    Settings.Default[setting.Key] = setting.Value;
+                Settings.Default.Save();
             }
         }
 
@@ -195,7 +197,7 @@ namespace Fendavex.EmailFile.Tests
 
             // With no printer selected, every attempt fails and Send throws.
             viewModel.SelectedPrinter = "";
-            Assert.Throws<Win32Exception>(() => viewModel.Send.Execute(null));
+            Assert.Equal(1801, Assert.Throws<Win32Exception>(() => viewModel.Send.Execute(null)).NativeErrorCode);
         }
     }
 }
