@@ -45,7 +45,7 @@ namespace Fendavex.EmailFile
         /// never receive null from them.
         /// </summary>
         private string _mailboxUsername = Settings.Default.MailboxUsername ?? string.Empty;
-        private string _mailboxPassword = Settings.Default.MailboxPassword ?? string.Empty;
+        private string _mailboxPassword = Functions.Unprotect(Settings.Default.MailboxPassword) ?? string.Empty;
         private string _mailboxSMTPServer = Settings.Default.MailboxSMTP ?? string.Empty;
         private int _mailboxPort = Settings.Default.MailboxPort;
         private bool? _mailboxViaSSL = Settings.Default.MailboxSSL;
@@ -474,7 +474,7 @@ namespace Fendavex.EmailFile
 
             Settings.Default.MailboxPort = MailboxPort;
             Settings.Default.MailboxSMTP = MailboxSMTPServer;
-            Settings.Default.MailboxPassword = MailboxPassword;
+            Settings.Default.MailboxPassword = Functions.Protect(MailboxPassword);
             Settings.Default.MailboxUsername = MailboxUsername;
             Settings.Default.SenderEmail = SenderEmail;
 

@@ -64,6 +64,10 @@ namespace Fendavex.EmailFile.Tests
                 Assert.Equal(2525, loaded.MailboxPort);
                 Assert.False(loaded.MailboxViaSSL);
                 Assert.Equal("Front Desk", loaded.SelectedPrinter);
+                // The password is kept encrypted; one saved in plain text before still reads back.
+                Assert.DoesNotContain("secret", Settings.Default.MailboxPassword);
+                Settings.Default.MailboxPassword = "plain";
+                Assert.Equal("plain", new MainWindowViewModel().MailboxPassword);
 
                 loaded.MailboxViaSSL = true;
                 loaded.SaveSettings.Execute(null);
