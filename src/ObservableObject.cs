@@ -64,7 +64,7 @@ namespace Fendavex.EmailFile
         {
             // NoInlining and NoOptimization keep this method as its own stack frame. That way the
             // depth handed down still counts to the property setter.
-            this.SetProperty(ref backingStore, value, null, onChanged, onChanging, propertyNameSearchStackDepth, true);
+            this.SetProperty(ref backingStore, value, null, onChanged, onChanging, propertyNameSearchStackDepth, triggerHasOnPropertyChanged);
         }
 
         private void SetProperty<T>(ref T backingStore, T value, string propertyName, Action onChanged = null, Action<T> onChanging = null, int propertyNameSearchStackDepth = 1, bool triggerHasOnPropertyChanged = true)
