@@ -94,10 +94,10 @@ namespace Fendavex.EmailFile
 
             // For example, a change to FilePath also raises HasFilePath if the class declares a
             // public HasFilePath property.
-            string depdendent = "Has" + propertyName; // alert that the matching Has... property has also changed
-            if (triggerHasOnPropertyChanged && this.GetType().GetProperty(depdendent) != null)
+            string dependent = "Has" + propertyName; // alert that the matching Has... property has also changed
+            if (triggerHasOnPropertyChanged && this.GetType().GetProperty(dependent) != null)
             {
-                OnPropertyChanged(depdendent);
+                OnPropertyChanged(dependent);
             }
         }
 
