@@ -72,17 +72,16 @@ namespace Fendavex.EmailFile
             // place.
             if (!string.IsNullOrEmpty(FilePath) && System.IO.File.Exists(FilePath))
             {
-                var encodedFileDetailsFile = new EncodedDetailsFile(FilePath);
+                var encodedDetailsFile = new EncodedDetailsFile(FilePath);
 
-                this.RecipientEmail = encodedFileDetailsFile.Recipient;
-                string sender = encodedFileDetailsFile.Sender;
-                this.DoPrint = encodedFileDetailsFile.DoPrint;
+                this.RecipientEmail = encodedDetailsFile.Recipient;
+                this.DoPrint = encodedDetailsFile.DoPrint;
 
                 // For example, a sender of "sales" gives the subject "File From sales".
-                this.Subject = string.Format("File From {0}", sender);
+                this.Subject = string.Format("File From {0}", encodedDetailsFile.Sender);
                 this.Body = "See attached file.";
 
-                this.FilePathWithoutEncodedDetails = encodedFileDetailsFile.FilePathWithoutEncodedDetails;
+                this.FilePathWithoutEncodedDetails = encodedDetailsFile.FilePathWithoutEncodedDetails;
             }
         }
 
